@@ -29,6 +29,23 @@ namespace BririMex.FrameWork
 
         public GTBaseApplication(): base()
         { }
+
+        /// <summary>
+        /// Reads an application string in the SecureMessage form. One that cannot be read gives an
+        /// application with empty names rather than an exception.
+        /// </summary>
+        public static GTBaseApplication GetApplication(string app)
+        {
+            GTBaseApplication application = null;
+            try
+            {
+                application = new GTBaseApplication().Deserialize(app);
+            }
+            catch (Exception)
+            {
+            }
+            return application ?? new GTBaseApplication();
+        }
         
         public string ApplicationName
         {

@@ -73,6 +73,7 @@ namespace BririMex.FrameWork.ExceptionManagement
 					ESeverity seve = gte.Severity;
 					if(seve > sevLevel)
 					{
+						return;
 					}
 				}
 				if(additionalInfo!=null)
