@@ -66,6 +66,24 @@ namespace BririMex.Tests
         }
 
         [Fact]
+        public void TheLicenceServerRefusesTrialAndActivation()
+        {
+            string id = LicenseManager.Instance.ProductLicense.ID;
+            LicenseManager.Instance.ProductLicense.User_Email = "user@example.com";
+            string trial = LicenseManager.Instance.RequestTrial();
+            Assert.Contains("refused the TrialRequest for \"" + TestProduct.Name + " " + TestProduct.Version + "\"", trial);
+            Assert.Contains("\"" + id + "\"", trial);
+
+            string activation = LicenseManager.Instance.ActivateOnline("KEY-1234", null);
+            Assert.Contains("refused the ActivationRequest for \"" + TestProduct.Name, activation);
+            Assert.Contains("\"KEY-1234\"", activation);
+
+            Assert.Equal(LicenseType.Request, LicenseManager.Instance.ProductLicense.Type);
+            Assert.Equal(id, LicenseManager.Instance.ProductLicense.ID);
+            Assert.False(LicenseManager.Instance.IsLicensed());
+        }
+
+        [Fact]
         public void ActivateDialogShowsProductLoginSerialAndLicenceMessage()
         {
             using (ActivateDialog dlg = new ActivateDialog())

@@ -1,6 +1,7 @@
 using System;
 using System.Xml.Serialization;
 using System.Diagnostics;
+using System.Net;
 using System.Threading;
 
 using BririMex.FrameWork.Cryptography;
@@ -171,20 +172,7 @@ namespace BririMex.FrameWork
 					BririMex.FrameWork.WebServices.WebMessage wmsg = new WebMessage();
 					wmsg.ContType = WebMessage.EMessageContents.TrialRequest;
 					wmsg.Data = License.Serialize(lic);
-					wmsg = HelperMethods.Unwrap(client.ExecCommand(HelperMethods.Wrap(wmsg)));
-					switch(wmsg.ContType)
-					{
-						case WebMessage.EMessageContents.ProductLicense:
-							lic = License.Deserialize(wmsg.Data);
-							UpdateRegLic();
-							break;
-						case WebMessage.EMessageContents.Message:
-							err = wmsg.Data;
-							break;
-						default:
-							err = Constants.ErrorInvalidLicenseFile;
-							break;
-					}                
+					err = SendToServer(wmsg, null);
 				}
 			}  
 			catch (Exception)
@@ -194,8 +182,53 @@ namespace BririMex.FrameWork
 			return err;
 		}
 
-		public void ActivateOnline()
+		/// <summary>
+		/// Asks the licence server to activate the licence with the given key for this machine and
+		/// user, through the proxy when one is given. Returns the server's message, or empty when
+		/// the licence was activated.
+		/// </summary>
+		public string ActivateOnline(string key, IWebProxy proxy)
 		{
+			string err=string.Empty;
+			try 
+			{
+				License request = License.Deserialize(License.Serialize(lic));
+				request.ID = key;
+				WebMessage wmsg = new WebMessage();
+				wmsg.ContType = WebMessage.EMessageContents.ActivationRequest;
+				wmsg.Data = License.Serialize(request);
+				err = SendToServer(wmsg, proxy);
+			}  
+			catch (Exception)
+			{
+				err = Constants.ErrorInvalidLicenseFile;
+			}
+			return err;
+		}
+
+		/// <summary>
+		/// Sends a request to the licence server and takes a licence that comes back. Returns the
+		/// server's message, or empty when a licence came back.
+		/// </summary>
+		private string SendToServer(WebMessage wmsg, IWebProxy proxy)
+		{
+			string err=string.Empty;
+			client.Proxy = proxy;
+			wmsg = HelperMethods.Unwrap(client.ExecCommand(HelperMethods.Wrap(wmsg)));
+			switch(wmsg.ContType)
+			{
+				case WebMessage.EMessageContents.ProductLicense:
+					lic = License.Deserialize(wmsg.Data);
+					UpdateRegLic();
+					break;
+				case WebMessage.EMessageContents.Message:
+					err = wmsg.Data;
+					break;
+				default:
+					err = Constants.ErrorInvalidLicenseFile;
+					break;
+			}
+			return err;
 		}
 		#endregion
 		#region Private Data Members

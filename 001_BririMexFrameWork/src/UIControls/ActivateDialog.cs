@@ -3,6 +3,7 @@ using System.Drawing;
 using System.ComponentModel;
 using System.Windows.Forms;
 using System.Threading;
+using System.Net;
 
 namespace BririMex.FrameWork.UIControls
 {
@@ -300,6 +301,21 @@ namespace BririMex.FrameWork.UIControls
 					string.Format("Warning: you are about to activate the license \"{0}\" Once the license is activated the sale is finale. ",tbActivekey.Text);
 				if(dlg.ShowDialog()== DialogResult.OK)
 				{
+					WebProxy proxy = null;
+					if(dlg.cbUseProxy.Checked)
+					{
+						proxy = new WebProxy(dlg.tbProxy.Text.Trim() + ":" + dlg.tbPort.Text.Trim());
+						proxy.Credentials = new NetworkCredential(dlg.tbLgnId.Text, dlg.tbPassword.Text, dlg.tbDomain.Text);
+					}
+					string err = LicenseManager.Instance.ActivateOnline(tbActivekey.Text.Trim(), proxy);
+					if(err!=string.Empty)
+					{
+						MessageBox.Show(err,BririMex.FrameWork.Constants.Error,MessageBoxButtons.OK,MessageBoxIcon.Stop);
+					}
+					else
+					{
+						Close();
+					}
 				}
 			}
 		}
