@@ -1,7 +1,6 @@
 using System;
 using System.Web.UI;
 using System.Web.UI.WebControls;
-using BririMex.AWS.AWSUtilities;
 using Microsoft.SharePoint;
 using Microsoft.SharePoint.Administration;
 

@@ -1,5 +1,4 @@
 using System;
-using BririMex.AWS.AWSUtilities;
 using Microsoft.SharePoint;
 
 

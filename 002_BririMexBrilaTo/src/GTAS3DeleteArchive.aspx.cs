@@ -1,8 +1,6 @@
 using System;
 using Microsoft.SharePoint;
-using Microsoft.SharePoint.Security;
 using Microsoft.SharePoint.Utilities;
-using Microsoft.SharePoint.Workflow;
 using Microsoft.SharePoint.WebControls;
 using System.Security.Cryptography.X509Certificates;
 using System.Web.UI;

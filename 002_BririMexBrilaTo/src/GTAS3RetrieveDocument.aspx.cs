@@ -6,7 +6,6 @@ using System.Web.UI.WebControls;
 using BririMex.AWS.AS3;
 using BririMex.AWS.AS3.Model;
 using Microsoft.SharePoint;
-using Microsoft.SharePoint.Security;
 using Microsoft.SharePoint.WebControls;
 
 namespace BririMex.BrilaTo

@@ -2,7 +2,6 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using Microsoft.SharePoint;
 using Microsoft.SharePoint.Administration;
-using BririMex.AWS.AWSUtilities;
 using Microsoft.SharePoint.Utilities;
 
 
