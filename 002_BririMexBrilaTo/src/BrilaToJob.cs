@@ -114,11 +114,10 @@ namespace BririMex.BrilaTo
                             // get the file information                   
                             SPFile currentFile = site.GetFile(docListItem.Url);
 
-                            // This throws for file names without a dot, because LastIndexOf
-                            // returns -1. The catch at the bottom then ends archiving for the rest
-                            // of this web.
+                            // A name without a dot has no extension, so only a "*.*" entry
+                            // matches it.
                             int idxDot = currentFile.Name.LastIndexOf('.');
-                            String strFileExtension = currentFile.Name.Substring(idxDot);
+                            String strFileExtension = idxDot < 0 ? GTAS3Constants.AllFilesExtensions : currentFile.Name.Substring(idxDot);
 
                             BrilaToUtils.LogInfoTrace("Item " + docListItem.Title + " has extension" + strFileExtension);
 

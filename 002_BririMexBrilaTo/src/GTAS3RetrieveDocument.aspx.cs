@@ -143,8 +143,9 @@ namespace BririMex.BrilaTo
 
                     RetrieveArchivedDocument((currentItem[GTAS3Constants.stDsAWsObjectID]).ToString(), loaddocStream);
 
-                    // The stream is handed over wherever RetrieveArchivedDocument left its
-                    // position.
+                    // RetrieveArchivedDocument leaves the position at the end of what it wrote, so
+                    // the stream is rewound before it is handed over.
+                    loaddocStream.Position = 0;
                     currentWeb.Files.Add(fileUrl, loaddocStream, true);
 
                     // The archive list entry is removed only after the file has been added to the

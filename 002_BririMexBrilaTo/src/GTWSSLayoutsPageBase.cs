@@ -30,12 +30,12 @@ namespace BririMex.BrilaTo
         {
             // Check if the API has been Licensed to use
             string tmpErorrMsg = string.Empty;
-            // The error text returned here is discarded, and a fixed message is shown instead.
+            // The error text returned here is already the licence message with its reason.
             bool bIsLicensed = BrilaToUtils.IsLicensed(Web.Site.WebApplication, out tmpErorrMsg);
             if (!bIsLicensed)
             {
                 mvMainInfo.ActiveViewIndex = 1; ;
-                lblErrorMsg.Text = GTAS3Constants.stInvalidLicense;
+                lblErrorMsg.Text = tmpErorrMsg;
             }
             
 
