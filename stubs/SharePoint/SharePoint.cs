@@ -29,11 +29,11 @@ namespace Microsoft.SharePoint
     }
 
     /// <summary>
-    /// The site collection and web of the current request, as the host sets them.
+    /// The site collection and web of the current request, as the host sets them (one for the
+    /// whole process: the stand-in's host serves one web).
     /// </summary>
     public class SPContext
     {
-        [ThreadStatic]
         private static SPContext current;
 
         private SPContext(SPWeb web)
