@@ -100,6 +100,28 @@ namespace BririMex.Tests
         }
 
         [Fact]
+        public void ConfirmDialogShowsProxyFieldsAndReturnsItsChoice()
+        {
+            using (ActivateConfirmDialog dlg = new ActivateConfirmDialog())
+            {
+                dlg.Show();
+                Assert.False(dlg.tbProxy.Visible);
+                dlg.cbUseProxy.Checked = true;
+                Assert.True(dlg.tbProxy.Visible && dlg.tbPort.Visible && dlg.tbLgnId.Visible && dlg.tbPassword.Visible && dlg.tbDomain.Visible && dlg.Controls["lblDomain"].Visible);
+                dlg.cbUseProxy.Checked = false;
+                Assert.False(dlg.tbDomain.Visible || dlg.Controls["lblPort"].Visible);
+                ((Button)dlg.Controls["btnActivate"]).PerformClick();
+                Assert.Equal(DialogResult.OK, dlg.DialogResult);
+            }
+            using (ActivateConfirmDialog dlg = new ActivateConfirmDialog())
+            {
+                dlg.Show();
+                ((Button)dlg.Controls["btnCancel"]).PerformClick();
+                Assert.Equal(DialogResult.Cancel, dlg.DialogResult);
+            }
+        }
+
+        [Fact]
         public void ValidityFollowsTypeAndDates()
         {
             License lic = License.CreateRequestLicense();

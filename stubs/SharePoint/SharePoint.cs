@@ -13,10 +13,10 @@ namespace Microsoft.SharePoint
 {
     public enum SPListTemplateType { GenericList = 100, DocumentLibrary = 101 }
     public enum SPFieldType { Text = 2, DateTime = 4 }
-    public enum SPCheckinType { MinorCheckIn = 0, MajorCheckIn = 1, OverwriteCheckIn = 2 }
+    public enum SPCheckinType { MinorCheckIn = 0, MajorCheckIn = 1 }
     public enum SPFileLevel { Published = 1, Draft = 2, Checkout = 255 }
     [Flags]
-    public enum SPBasePermissions : long { ViewListItems = 1, AddListItems = 2 }
+    public enum SPBasePermissions : long { AddListItems = 2 }
 
     public class SPUser
     {
@@ -204,13 +204,11 @@ namespace Microsoft.SharePoint
 
     public class SPFeature
     {
-        internal SPFeature(Guid definitionId, object parent)
+        internal SPFeature(object parent)
         {
-            DefinitionId = definitionId;
             Parent = parent;
         }
 
-        public Guid DefinitionId { get; private set; }
         public object Parent { get; private set; }
     }
 
@@ -239,7 +237,7 @@ namespace Microsoft.SharePoint
 
         public SPFeature Add(Guid featureId)
         {
-            SPFeature feature = new SPFeature(featureId, web);
+            SPFeature feature = new SPFeature(web);
             features[featureId] = feature;
             return feature;
         }
@@ -420,8 +418,6 @@ namespace Microsoft.SharePoint
             this.list = list;
         }
 
-        public int Count { get { return list.ItemsList.Count; } }
-
         /// <summary>
         /// A new item, stored in the list when it is updated.
         /// </summary>
@@ -522,8 +518,6 @@ namespace Microsoft.SharePoint
         {
             versions.Add(content);
         }
-
-        public int Count { get { return versions.Count; } }
 
         public void DeleteAll()
         {
