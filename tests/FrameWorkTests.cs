@@ -54,7 +54,7 @@ namespace BririMex.Tests
             string secure = app.Serialize(app);
             Assert.DoesNotContain("Hidden Product", secure);
             Assert.Equal("Hidden Product", app.Deserialize(secure).ApplicationName);
-            Assert.Throws<NullReferenceException>(() => app.Deserialize(new ObjectXMLSerializer<GTBaseApplication>().ToXMLString(app)));
+            Assert.Null(app.Deserialize(new ObjectXMLSerializer<GTBaseApplication>().ToXMLString(app)));
         }
 
         [Fact]

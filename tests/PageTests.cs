@@ -94,6 +94,16 @@ namespace BririMex.Tests
             // The request the click comes in, as ASP.NET hands it to the page (Mono keeps it in _request).
             System.Web.HttpRequest request = new System.Web.HttpRequest("GTAS3RetrieveDocument.aspx", farm.Web.Url + "/_layouts/BrilaTo/GTAS3RetrieveDocument.aspx", "ListId=" + farm.Tracking.ID + "&ItemId=" + entry.ID);
             typeof(System.Web.UI.Page).GetField("_request", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(page, request);
+
+            // Encryption is on but its certificate is missing: nothing is saved and nothing deleted.
+            farm.Settings.EncryptionEnabled = true;
+            farm.Settings.CertThumbprint = "0000000000000000000000000000000000000000";
+            Assert.Throws<InvalidOperationException>(() => TestFarm.Call(page, "btnRetreive_Click", page, EventArgs.Empty));
+            Assert.Throws<FileNotFoundException>(() => farm.Web.GetFile("Shared Documents/restored.docx"));
+            Assert.Equal(document, S3Tests.Read(farm.Bucket, "to-restore"));
+            Assert.Single(farm.Tracking.Items);
+
+            farm.Settings.EncryptionEnabled = false;
             TestFarm.Call(page, "btnRetreive_Click", page, EventArgs.Empty);
             Assert.Equal(document, new BinaryReader(farm.Web.GetFile("Shared Documents/restored.docx").OpenBinaryStream()).ReadBytes(1000));
             Assert.Throws<WebException>(() => S3Tests.Read(farm.Bucket, "to-restore"));
@@ -108,6 +118,35 @@ namespace BririMex.Tests
             Assert.True(BrilaToUtils.ArchiveDocument("to-delete", new MemoryStream(new byte[] { 1 }), "application/msword", 1, S3Tests.Key, S3Tests.Secret, farm.Bucket, false, string.Empty));
             Assert.True((bool)TestFarm.Call(page, "DeleteArchiveDocument", "to-delete"));
             Assert.Throws<WebException>(() => S3Tests.Read(farm.Bucket, "to-delete"));
+
+            // A service that redirects the bucket to another endpoint: the delete goes there.
+            Assert.True(BrilaToUtils.ArchiveDocument("moved", new MemoryStream(new byte[] { 2 }), "application/msword", 1, S3Tests.Key, S3Tests.Secret, farm.Bucket, false, string.Empty));
+            string service = Environment.GetEnvironmentVariable("AS3_SERVICE_URL");
+            HttpListener redirector = new HttpListener();
+            string redirectorUrl = "http://127.0.0.1:" + new Random().Next(20000, 60000) + "/";
+            redirector.Prefixes.Add(redirectorUrl);
+            redirector.Start();
+            System.Threading.Tasks.Task.Run(() =>
+            {
+                while (redirector.IsListening)
+                {
+                    HttpListenerContext context = redirector.GetContext();
+                    context.Response.StatusCode = (int)HttpStatusCode.TemporaryRedirect;
+                    context.Response.RedirectLocation = service + "/" + farm.Bucket + "/";
+                    context.Response.Close();
+                }
+            });
+            Environment.SetEnvironmentVariable("AS3_SERVICE_URL", redirectorUrl);
+            try
+            {
+                TestFarm.Call(page, "DeleteArchiveDocument", "moved");
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("AS3_SERVICE_URL", service);
+                redirector.Close();
+            }
+            Assert.Throws<WebException>(() => S3Tests.Read(farm.Bucket, "moved"));
         }
 
         [Fact]

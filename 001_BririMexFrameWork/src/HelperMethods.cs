@@ -39,12 +39,15 @@ namespace BririMex.FrameWork
 
             string win32os = null;
 
-            System.Management.ManagementObjectSearcher mos = new ManagementObjectSearcher("select * from Win32_OperatingSystem");
-            foreach (ManagementObject mo in mos.Get())
+            using (System.Management.ManagementObjectSearcher mos = new ManagementObjectSearcher("select * from Win32_OperatingSystem"))
+            using (ManagementObjectCollection moc = mos.Get())
             {
-                if (mo["SerialNumber"] != null)
+                foreach (ManagementObject mo in moc)
                 {
-                    win32os = mo["SerialNumber"].ToString();
+                    if (mo["SerialNumber"] != null)
+                    {
+                        win32os = mo["SerialNumber"].ToString();
+                    }
                 }
             }
             return win32os;

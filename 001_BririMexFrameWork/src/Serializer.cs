@@ -174,7 +174,7 @@ namespace BririMex.FrameWork
         {
             BririMex.FrameWork.Cryptography.SecureMessage sm;
             sm = sm = BririMex.FrameWork.Cryptography.SecureMessage.Deserialize(str);
-            return base.Deserialize(sm.Data);
+            return sm == null ? null : base.Deserialize(sm.Data);
         }
     }
     

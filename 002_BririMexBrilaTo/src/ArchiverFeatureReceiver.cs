@@ -32,10 +32,11 @@ namespace BririMex.BrilaTo
                 SPWeb web = properties.Feature.Parent as SPWeb;
 
                 SPList list = web.Lists[GTAS3Constants.stListName];
-                // AllowDeletion must be set to true first, or Delete may be refused for this list.
+                // AllowDeletion must be set to true and saved first, or Delete may be refused for
+                // this list.
                 list.AllowDeletion = true;
-                list.Delete();
                 list.Update();
+                list.Delete();
 
                 web.Update();
             }

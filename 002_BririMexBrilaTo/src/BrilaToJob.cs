@@ -49,10 +49,11 @@ namespace BririMex.BrilaTo
 
         void ExecuteArchiver(SPSite site)
         {
-            // Webs from AllWebs are passed on without being disposed in this loop.
+            // Each web from AllWebs is opened for this loop, so it is disposed after it is archived.
             foreach (SPWeb web in site.AllWebs)
             {
                 ArchiveSite(web);
+                web.Dispose();
             }
         }
 
@@ -156,8 +157,8 @@ namespace BririMex.BrilaTo
                             {
                                 GTAS3ArcDocInfo arcDocinfo = new GTAS3ArcDocInfo(oList, docListItem, currentFile, string.Empty);
                                 BrilaToUtils.LogInfoTrace("Archive Doc:" + arcDocinfo.DcoumentName);
-                                string strMimeType = "application/msword";
-                                // Every file is uploaded with the same MIME type. Encryption and
+                                string strMimeType = System.Web.MimeMapping.GetMimeMapping(currentFile.Name);
+                                // The MIME type follows the file's extension. Encryption and
                                 // the certificate come from the web application's job settings,
                                 // not from the per-site settings.
                                 if (BrilaToUtils.ArchiveDocument(arcDocinfo.AWsObjectID, currentFile.OpenBinaryStream(), strMimeType, currentFile.Length, aws.awsKey, aws.awsSecret, aws.awsBucket, settings.EncryptionEnabled, settings.CertThumbprint))

@@ -217,6 +217,7 @@ namespace BririMex.BrilaTo
             {
                 BrilaToUtils.LogTrace(TraceProvider.TraceSeverity.CriticalEvent,
                             ex.ToString(), "BrilaTo");
+                BrilaToUtils.ReportErrroToUser(ex.Message);
             }
         }
     }

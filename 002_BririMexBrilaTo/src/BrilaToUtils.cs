@@ -353,6 +353,7 @@ namespace BririMex.BrilaTo
             String bucket = bucketName.ToLower().Trim().Replace(' ', '_');
 
             // check for bucket existence (and find its location)
+            string redirectServiceUrl = null;
             using (BririMex.AWS.AS3.Model.BucketListRequest listRequest = new BririMex.AWS.AS3.Model.BucketListRequest(bucket))
             {
                 // need to use a HEAD method query for TempRedirect, which does not attempt to find the object
@@ -363,7 +364,7 @@ namespace BririMex.BrilaTo
                     if (listResult.StatusCode == HttpStatusCode.TemporaryRedirect)
                     {
                         // determine the redirect url for the object
-                        string redirectServiceUrl = listResult.Headers["Location"].ToString() + key;
+                        redirectServiceUrl = listResult.Headers["Location"].ToString() + key;
                     }
                     listResult.Close();
                 }
@@ -372,6 +373,8 @@ namespace BririMex.BrilaTo
             // delete the object
             using (BririMex.AWS.AS3.Model.ObjectDeleteRequest deleteRequest = new BririMex.AWS.AS3.Model.ObjectDeleteRequest(bucket, key))
             {
+                // use redirect url if present
+                deleteRequest.RedirectUrl = redirectServiceUrl;
                 // invoke request
                 using (BririMex.AWS.AS3.Model.ObjectDeleteResponse deleteResult = webRespositorySvc.ObjectDelete(deleteRequest))
                 {
@@ -451,7 +454,7 @@ namespace BririMex.BrilaTo
                     X509Certificate2Collection coll = store.Certificates;
                     // The search passes validOnly false, so an expired or untrusted certificate
                     // with a matching thumbprint is still used. Only the first match is used, and
-                    // if nothing matches, the object is uploaded without encryption.
+                    // if nothing matches, nothing is uploaded and the error is thrown.
                     X509Certificate2Collection Allcertificates = coll.Find(X509FindType.FindByThumbprint, thumpprint, false);
                     if (Allcertificates.Count > 0)
                     {
@@ -461,6 +464,10 @@ namespace BririMex.BrilaTo
                         {
                             addRequest.EncryptStream(CertificateToEncryptFor);
                         }
+                    }
+                    else
+                    {
+                        throw new System.Security.Cryptography.CryptographicException("The certificate " + thumpprint + " to encrypt the document is not in the store.");
                     }
                 }
                 // use redirect url if present

@@ -124,7 +124,7 @@ namespace BririMex.BrilaTo
                     if (list is SPDocumentLibrary)
                     {
                         lobject.LeadingHTML = GTAS3Constants.stArchivingTitle;
-                        lobject.TrailingHTML = string.Format(GTAS3Constants.stArchivinginfo, item.Title);
+                        lobject.TrailingHTML = string.Format(GTAS3Constants.stArchivinginfo, HttpUtility.HtmlEncode(item.Title));
                         // Begin shows the wait page. End later redirects by aborting the thread,
                         // which is why ThreadAbortException is caught and ignored below.
                         lobject.Begin();
@@ -138,7 +138,7 @@ namespace BririMex.BrilaTo
                         }
 
                         SPFile file = web.GetFile(item.Url);
-                        // ArchiveVersion rethrows on failure, so none of the delete or update
+                        // ArchiveVersion throws on failure, so none of the delete or update
                         // steps below run when archiving fails.
                         if (rbArchiveDocCurVerDel.Checked)
                         {
@@ -186,9 +186,11 @@ namespace BririMex.BrilaTo
             {
                 GTAS3ArcDocInfo ArcDocInfo = new GTAS3ArcDocInfo();
                 ArcDocInfo.DcoumentName = file.Name;
-                // Author is read without a null check here, unlike on load, so a file without an
-                // author fails to archive.
-                ArcDocInfo.DocAuthor = file.Author.Name;
+                // Author can be null on a file, as on load; the author then stays empty.
+                if (file.Author != null)
+                {
+                    ArcDocInfo.DocAuthor = file.Author.Name;
+                }
                 ArcDocInfo.DocID = ItemId;
                 ArcDocInfo.DocLibID = ListId;
                 ArcDocInfo.DocLibTitle = list.Title;
@@ -206,11 +208,16 @@ namespace BririMex.BrilaTo
                 AWSSettings awsSettings;
                 BrilaToUtils.GetAWSSettings(this.Web, out awsSettings);
 
-                // Every file is uploaded with this fixed content type, whatever its extension.
-                string contenttype = "application/msword";
+                // The content type follows the file's extension.
+                string contenttype = MimeMapping.GetMimeMapping(file.Name);
                 if (BrilaToUtils.ArchiveDocument(ArcDocInfo.AWsObjectID, file.OpenBinaryStream(), contenttype, file.Length, awsSettings.awsKey, awsSettings.awsSecret, awsSettings.awsBucket, awsSettings.EncryptionEnabled, awsSettings.CertThumbprint))
                 {
                     BrilaToUtils.AddEntryToArchiveList(this.Web, ArcDocInfo, item);
+                }
+                else
+                {
+                    // An upload that was not stored must stop the click handler like an exception.
+                    throw new ApplicationException("The document was not stored in the archive.");
                 }
 
             }

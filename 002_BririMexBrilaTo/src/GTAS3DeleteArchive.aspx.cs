@@ -83,7 +83,7 @@ namespace BririMex.BrilaTo
                     SPListItem currentItem = list.Items.GetItemById(Convert.ToInt32(strItemId));
 
                     operationObj.LeadingHTML = GTAS3Constants.stDelArchiveTitle;
-                    operationObj.TrailingHTML = string.Format(GTAS3Constants.stDelArchiveinfo, currentItem.Title);
+                    operationObj.TrailingHTML = string.Format(GTAS3Constants.stDelArchiveinfo, System.Web.HttpUtility.HtmlEncode(currentItem.Title));
                     operationObj.Begin();
 
                     // The cloud object is deleted before the list entry. If the delete throws, the
@@ -131,6 +131,7 @@ namespace BririMex.BrilaTo
 
             IAS3 as3 = new BririMex.AWS.AS3.Utilities.AS3Query(config);
 
+            string redirectUrl = null;
             using (BucketListRequest bucketRequest = new BucketListRequest(bucket))
             {
                 bucketRequest.Method = "HEAD";
@@ -138,7 +139,7 @@ namespace BririMex.BrilaTo
                 {
                     if (bucketResponse.StatusCode == HttpStatusCode.TemporaryRedirect)
                     {
-                        string redirectUrl = bucketResponse.Headers["Location"].ToString() + key;
+                        redirectUrl = bucketResponse.Headers["Location"].ToString() + key;
                     }
                     bucketResponse.Close();
                 }
@@ -146,6 +147,7 @@ namespace BririMex.BrilaTo
 
             using (ObjectDeleteRequest request = new ObjectDeleteRequest(bucket, key))
             {
+                request.RedirectUrl = redirectUrl;
                 using (ObjectDeleteResponse response = as3.ObjectDelete(request))
                 {
                     response.Close();

@@ -1,5 +1,6 @@
 using System;
 using System.Net;
+using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using System.Web.UI;
 using System.Web.UI.WebControls;
@@ -127,7 +128,7 @@ namespace BririMex.BrilaTo
                     SPDocumentLibrary targetDocLib = (SPDocumentLibrary)currentWeb.Lists[gTargetLib];
 
                     operationObj.LeadingHTML = GTAS3Constants.stRetArchiveTitle;
-                    operationObj.TrailingHTML = string.Format(GTAS3Constants.stRetArchiveinfo, currentItem.Title, targetDocLib.Title);
+                    operationObj.TrailingHTML = string.Format(GTAS3Constants.stRetArchiveinfo, System.Web.HttpUtility.HtmlEncode(currentItem.Title), System.Web.HttpUtility.HtmlEncode(targetDocLib.Title));
 
                     String fileServerRelURL = targetDocLib.RootFolder.ServerRelativeUrl;
                     String fileServerURL = site.MakeFullUrl(fileServerRelURL);
@@ -148,10 +149,13 @@ namespace BririMex.BrilaTo
                     loaddocStream.Position = 0;
                     currentWeb.Files.Add(fileUrl, loaddocStream, true);
 
-                    // The archive list entry is removed only after the file has been added to the
-                    // library. A failure earlier leaves the entry in place.
+                    // The stored object and the archive list entry are removed only after the file
+                    // has been added to the library. A failure earlier leaves both in place.
                     if (rbRetDel.Checked)
                     {
+                        AWSSettings aws;
+                        BrilaToUtils.GetAWSSettings(currentWeb, out aws);
+                        BrilaToUtils.DeleteDocumentFromArchive((currentItem[GTAS3Constants.stDsAWsObjectID]).ToString(), aws.awsKey, aws.awsSecret, aws.awsBucket);
                         list.Items.DeleteItemById(Convert.ToInt32(strItemId));
                         list.Update();
                     }
@@ -171,8 +175,7 @@ namespace BririMex.BrilaTo
 
         /// <summary>
         /// Downloads the object named by key into documentStream, decrypting it when encryption is
-        /// configured. When "retrieve and delete" is chosen, it then deletes the object from the
-        /// bucket. It returns true once the stream has been written, and failures come out as
+        /// configured. It returns true once the stream has been written, and failures come out as
         /// exceptions.
         /// </summary>
         protected bool RetrieveArchivedDocument(String key, System.IO.Stream documentStream)
@@ -217,8 +220,8 @@ namespace BririMex.BrilaTo
                 using (ObjectGetResponse response = as3.ObjectGet(request))
                 {
                     // Decryption is only tried when a thumbprint is set. If no matching
-                    // certificate is found in the local machine's personal store, the response is
-                    // streamed without decryption.
+                    // certificate is found in the local machine's personal store, nothing is
+                    // streamed and the error is thrown.
                     if (aws.EncryptionEnabled && aws.CertThumbprint != string.Empty)
                     {
                         X509Store certStore = new X509Store(StoreName.My, StoreLocation.LocalMachine);
@@ -234,6 +237,10 @@ namespace BririMex.BrilaTo
                                 response.DecryptStream(cert2use);
                             }
                         }
+                        else
+                        {
+                            throw new CryptographicException("The certificate " + aws.CertThumbprint + " to decrypt the document is not in the store.");
+                        }
                     }
 
                     response.StreamResponseToStream(documentStream);
@@ -241,18 +248,6 @@ namespace BririMex.BrilaTo
                 }
             }
 
-            // The stored object is deleted only after it has been fully copied into
-            // documentStream.
-            if (rbRetDel.Checked)
-            {
-                using (ObjectDeleteRequest request = new ObjectDeleteRequest(bucket, key))
-                {
-                    using (ObjectDeleteResponse response = as3.ObjectDelete(request))
-                    {
-                        BrilaToUtils.LogTrace(TraceProvider.TraceSeverity.Verbose, "Removed object " + key + " From AWS S3", "Severe");
-                    }
-                }
-            }
             return success;
         }
     }
