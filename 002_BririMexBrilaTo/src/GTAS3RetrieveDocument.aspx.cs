@@ -142,7 +142,8 @@ namespace BririMex.BrilaTo
                     // The whole document is held in memory before it is written to the library.
                     System.IO.Stream loaddocStream = new System.IO.MemoryStream();
 
-                    RetrieveArchivedDocument((currentItem[GTAS3Constants.stDsAWsObjectID]).ToString(), loaddocStream);
+                    string key = (currentItem[GTAS3Constants.stDsAWsObjectID]).ToString();
+                    RetrieveArchivedDocument(key, loaddocStream);
 
                     // RetrieveArchivedDocument leaves the position at the end of what it wrote, so
                     // the stream is rewound before it is handed over.
@@ -155,7 +156,7 @@ namespace BririMex.BrilaTo
                     {
                         AWSSettings aws;
                         BrilaToUtils.GetAWSSettings(currentWeb, out aws);
-                        BrilaToUtils.DeleteDocumentFromArchive((currentItem[GTAS3Constants.stDsAWsObjectID]).ToString(), aws.awsKey, aws.awsSecret, aws.awsBucket);
+                        BrilaToUtils.DeleteDocumentFromArchive(key, aws.awsKey, aws.awsSecret, aws.awsBucket);
                         list.Items.DeleteItemById(Convert.ToInt32(strItemId));
                         list.Update();
                     }
