@@ -56,9 +56,8 @@ namespace BririMex.FrameWork
 
         public static byte[] GetPublicKey()
         {
-            HelperMethods hm = new HelperMethods();
             // This is the assembly of this library, not of the calling product.
-            Assembly a = Assembly.GetAssembly(hm.GetType());
+            Assembly a = typeof(HelperMethods).Assembly;
             AssemblyName an = a.GetName();
 
             return an.GetPublicKey();
@@ -83,8 +82,7 @@ namespace BririMex.FrameWork
             }
             catch (Exception ex)
             {
-                GT.GTException se = new GT.GTException(GT.ESeverity.Sever, string.Empty, ex);
-                throw se;
+                throw new GT.GTException(GT.ESeverity.Sever, string.Empty, ex);
             }
             return OSNumber;
         }
@@ -128,8 +126,7 @@ namespace BririMex.FrameWork
             }
             catch (Exception ex)
             {
-                GT.GTException se = new GT.GTException(GT.ESeverity.Sever, string.Empty, ex);
-                throw se;
+                throw new GT.GTException(GT.ESeverity.Sever, string.Empty, ex);
             }
 
             return output;
@@ -159,8 +156,7 @@ namespace BririMex.FrameWork
             // normally otherwise.
             if ((LicenseManager.Instance == null) || (!LicenseManager.Instance.IsValidLicense()))
             {
-                GT.GTException gtex = new GT.GTException(GT.ESeverity.Sever, Constants.TrialLicenseExpired, null);
-                throw gtex;
+                throw new GT.GTException(GT.ESeverity.Sever, Constants.TrialLicenseExpired, null);
             }
         }
         public static void IsValidModule(string app)

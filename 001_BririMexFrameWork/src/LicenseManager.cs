@@ -50,7 +50,7 @@ namespace BririMex.FrameWork
 			{
 				if(HelperMethods.application.App == AppType.App)
 				{
-					nagThread = new Thread(new ThreadStart(NageThread));
+					nagThread = new Thread(new ThreadStart(NagThread));
 					nagThread.Start();
 				}
 			}
@@ -63,7 +63,7 @@ namespace BririMex.FrameWork
 		{
 			nagThread.Abort();
 		}
-		private void NageThread()
+		private void NagThread()
 		{
 			try
 			{

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Runtime.Serialization;
 using System.Security.Cryptography;
-using base64 = System.Security.Cryptography;
 using System.Xml;
 using System.Xml.Serialization;
 using System.Windows.Forms;
@@ -173,7 +172,7 @@ namespace BririMex.FrameWork
         public override T Deserialize(string str)
         {
             BririMex.FrameWork.Cryptography.SecureMessage sm;
-            sm = sm = BririMex.FrameWork.Cryptography.SecureMessage.Deserialize(str);
+            sm = BririMex.FrameWork.Cryptography.SecureMessage.Deserialize(str);
             return sm == null ? null : base.Deserialize(sm.Data);
         }
     }

@@ -64,14 +64,13 @@ namespace BririMex.FrameWork.ExceptionManagement
 						//
 						if ((configSettings["severityLevel"] != null) && (configSettings["severityLevel"].Length > 0))
 						{
-							sevLevel = (ESeverity)Enum.Parse(sevLevel.GetType(), configSettings["severityLevel"]);
+							sevLevel = (ESeverity)Enum.Parse(typeof(ESeverity), configSettings["severityLevel"]);
 						}
 					}
 				}
 				if(gte!=null)
 				{
-					ESeverity seve = gte.Severity;
-					if(seve > sevLevel)
+					if(gte.Severity > sevLevel)
 					{
 						return;
 					}
@@ -91,9 +90,9 @@ namespace BririMex.FrameWork.ExceptionManagement
 				{
 					if(gte!=null)
 					{
-						msgInfo.AppendFormat("{0}Exception Severity: {1}", Environment.NewLine,gte.Severity.ToString());
+						msgInfo.AppendFormat("{0}Exception Severity: {1}", Environment.NewLine,gte.Severity);
 					}
-					msgInfo.AppendFormat("{0}Exception Information: {1}", Environment.NewLine,exception.Message.ToString());
+					msgInfo.AppendFormat("{0}Exception Information: {1}", Environment.NewLine,exception.Message);
 				}
 				else
 				{

@@ -343,7 +343,6 @@ namespace BririMex.FrameWork.UIControls
 			lblProduct.Text = string.Format(
 				BririMex.FrameWork.Constants.ProductID,
 				HelperMethods.GetProductID(),
-				BririMex.FrameWork.
 				HelperMethods.GetProductVersion());
 
 			lblLogin.Text = string.Format(BririMex.FrameWork.Constants.LoginID, BririMex.FrameWork.HelperMethods.GetLoginID());
@@ -357,7 +356,7 @@ namespace BririMex.FrameWork.UIControls
 						int days = LicenseManager.Instance.ProductLicense.RemainingDays();
 						if(days <= 0) 
 						{
-							lblMessage.Text = string.Format(BririMex.FrameWork.Constants.TrialLicenseExpired);
+							lblMessage.Text = BririMex.FrameWork.Constants.TrialLicenseExpired;
 							SetButtonVisibility(this.btnContinueTrial,false);
 						}
 						else
@@ -371,7 +370,7 @@ namespace BririMex.FrameWork.UIControls
 						SetButtonVisibility(this.btnRqstTrlOnLine,false);
 						break;
 					case LicenseType.Request:
-						lblMessage.Text = string.Format(BririMex.FrameWork.Constants.InvalidLicenseInfo);
+						lblMessage.Text = BririMex.FrameWork.Constants.InvalidLicenseInfo;
 						break;
 					default:
 						lblMessage.Text			= string.Empty;
