@@ -62,7 +62,7 @@ namespace BririMex.Tests
 
             TestFarm.Call(job, "PerformArchiving", farm.Web, farm.Aws());
 
-            Assert.Equal(new[] { "later.txt", "old.docx", "report.docx" }, farm.Tracking.Items.Select(i => BrilaToUtils.GetProperty(i, GTAS3Constants.stDsDcoumentName)).OrderBy(n => n));
+            Assert.Equal(new[] { "later.txt", "old.docx", "report.docx" }, farm.Tracking.Items.Select(i => BrilaToUtils.GetProperty(i, GTAS3Constants.stDsDocumentName)).OrderBy(n => n));
             SPListItem entry = TestFarm.Item(farm.Tracking, "report.docx");
             Assert.Equal("report v1", Encoding.UTF8.GetString(S3Tests.Read(farm.Bucket, (string)entry[GTAS3Constants.stDsAWsObjectID])));
             Assert.NotNull(report[GTAS3Constants.stDsArchivedOn]);
@@ -75,7 +75,7 @@ namespace BririMex.Tests
             farm.Library.RootFolder.Files.Add(farm.Web.Url + "/Shared Documents/report.docx", new System.IO.MemoryStream(Encoding.UTF8.GetBytes("report v2")), true);
             TestFarm.Call(job, "PerformArchiving", farm.Web, farm.Aws());
 
-            SPListItem[] reports = farm.Tracking.Items.Where(i => BrilaToUtils.GetProperty(i, GTAS3Constants.stDsDcoumentName) == "report.docx").ToArray();
+            SPListItem[] reports = farm.Tracking.Items.Where(i => BrilaToUtils.GetProperty(i, GTAS3Constants.stDsDocumentName) == "report.docx").ToArray();
             Assert.Equal(2, reports.Length);
             Assert.Equal("report v2", Encoding.UTF8.GetString(S3Tests.Read(farm.Bucket, (string)reports[1][GTAS3Constants.stDsAWsObjectID])));
             Assert.Equal(4, farm.Tracking.Items.Count());
@@ -94,7 +94,7 @@ namespace BririMex.Tests
             old[GTAS3Constants.stDsArchivedOn] = DateTime.Now.AddDays(-61);
             old.Update();
 
-            TestFarm.Call(job, "PerfomRetiring", farm.Web, farm.Aws());
+            TestFarm.Call(job, "PerformRetiring", farm.Web, farm.Aws());
 
             Assert.Null(TestFarm.Item(farm.Tracking, "a.docx"));
             WebException missing = Assert.Throws<WebException>(() => S3Tests.Read(farm.Bucket, oldKey));

@@ -44,7 +44,7 @@ namespace BririMex.Tests
             string saved = bucket.ToLower().Replace(' ', '_');
             Assert.Equal(saved, farm.Web.Properties[GTAS3Constants.stAWSBucketPropName]);
             Assert.Equal("EU", farm.Web.Properties[GTAS3Constants.stAWSStorageLocation]);
-            Assert.Equal(string.Format(GTAS3Constants.SettingsSavedSuccessfult, farm.Web.Title), ((Label)page.GetType().GetField("lblSettingStatus", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(page)).Text);
+            Assert.Equal(string.Format(GTAS3Constants.SettingsSavedSuccessfully, farm.Web.Title), ((Label)page.GetType().GetField("lblSettingStatus", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(page)).Text);
             AWSSettings aws = farm.Aws();
             Assert.Equal(saved, aws.awsBucket);
             Assert.True(aws.bArchiveNewVersions);

@@ -59,7 +59,7 @@ namespace BririMex.Tests
         {
             foreach (SPListItem item in list.Items)
             {
-                if (item.Name == name || BrilaToUtils.GetProperty(item, GTAS3Constants.stDsDcoumentName) == name)
+                if (item.Name == name || BrilaToUtils.GetProperty(item, GTAS3Constants.stDsDocumentName) == name)
                 {
                     return item;
                 }

@@ -69,7 +69,7 @@ namespace BririMex.BrilaTo
                 {
                     PerformArchiving(site, aws);
                     if (aws.bRetireOldArchives)
-                        PerfomRetiring(site, aws);
+                        PerformRetiring(site, aws);
                 }
             }
         }
@@ -129,12 +129,12 @@ namespace BririMex.BrilaTo
                             {
                                 if (docListItem[GTAS3Constants.stDsArchivedOn] != null)
                                 {
-                                    DateTime gtaNotConfigured = (DateTime)docListItem[GTAS3Constants.stDsArchivedOn];
-                                    BrilaToUtils.LogInfoTrace("Item " + docListItem.Title + " has been archived on: " + gtaNotConfigured);
+                                    DateTime archivedOn = (DateTime)docListItem[GTAS3Constants.stDsArchivedOn];
+                                    BrilaToUtils.LogInfoTrace("Item " + docListItem.Title + " has been archived on: " + archivedOn);
                                     // Fifteen minutes are added to the recorded archive time
                                     // before comparing. This stops the archive run's own write of
                                     // ArchivedOn from counting as a new version.
-                                    DateTime archivedTime = site.RegionalSettings.TimeZone.LocalTimeToUTC(gtaNotConfigured.AddMinutes(15));
+                                    DateTime archivedTime = site.RegionalSettings.TimeZone.LocalTimeToUTC(archivedOn.AddMinutes(15));
                                     if (aws.bArchiveNewVersions && currentFile.TimeLastModified > archivedTime)
                                         bArchive = true;
                                 }
@@ -145,7 +145,7 @@ namespace BririMex.BrilaTo
 
                                 // Old files are archived and then removed from the library, even
                                 // if they were archived before.
-                                if (aws.bArchiveOldDcouments && currentFile.TimeLastModified <= dateTodelete)
+                                if (aws.bArchiveOldDocuments && currentFile.TimeLastModified <= dateTodelete)
                                 {
                                     BrilaToUtils.LogInfoTrace("Item " + docListItem.Title + " would be archived and deleted ");
                                     bDelete = true;
@@ -156,26 +156,26 @@ namespace BririMex.BrilaTo
                             if (bArchive)
                             {
                                 GTAS3ArcDocInfo arcDocinfo = new GTAS3ArcDocInfo(oList, docListItem, currentFile, string.Empty);
-                                BrilaToUtils.LogInfoTrace("Archive Doc:" + arcDocinfo.DcoumentName);
+                                BrilaToUtils.LogInfoTrace("Archive Doc:" + arcDocinfo.DocumentName);
                                 string strMimeType = System.Web.MimeMapping.GetMimeMapping(currentFile.Name);
                                 // The MIME type follows the file's extension. Encryption and
                                 // the certificate come from the web application's job settings,
                                 // not from the per-site settings.
                                 if (BrilaToUtils.ArchiveDocument(arcDocinfo.AWsObjectID, currentFile.OpenBinaryStream(), strMimeType, currentFile.Length, aws.awsKey, aws.awsSecret, aws.awsBucket, settings.EncryptionEnabled, settings.CertThumbprint))
                                 {
-                                    BrilaToUtils.LogInfoTrace("Add Entry to list for Doc:" + arcDocinfo.DcoumentName);
+                                    BrilaToUtils.LogInfoTrace("Add Entry to list for Doc:" + arcDocinfo.DocumentName);
                                     // The archive list entry is written before the library item is
                                     // deleted or stamped, so a successful upload always has an
                                     // entry in the list.
                                     BrilaToUtils.AddEntryToArchiveList(site, arcDocinfo, docListItem);
                                     if (bDelete)
                                     {
-                                        BrilaToUtils.LogInfoTrace("Delete Doc:" + arcDocinfo.DcoumentName);
+                                        BrilaToUtils.LogInfoTrace("Delete Doc:" + arcDocinfo.DocumentName);
                                         deleteItemList.Add(docListItem);
                                     }
                                     else
                                     {
-                                        BrilaToUtils.UpdateLibaryArchivedOn(docListItem, oList, currentFile);
+                                        BrilaToUtils.UpdateLibraryArchivedOn(docListItem, oList, currentFile);
                                     }
                                 }
                             }
@@ -211,7 +211,7 @@ namespace BririMex.BrilaTo
         /// than the retire period. An object that fails to delete from cloud storage keeps its list
         /// entry, so a later run will try it again.
         /// </summary>
-        void PerfomRetiring(SPWeb site, AWSSettings aws)
+        void PerformRetiring(SPWeb site, AWSSettings aws)
         {
             BrilaToUtils.LogInfoTrace("Perform Retiring Start for Site:" + site.Name);
             try
@@ -237,7 +237,7 @@ namespace BririMex.BrilaTo
                         }
                         catch (System.Exception exAWSDel)
                         {
-                            BrilaToUtils.LogTrace(TraceProvider.TraceSeverity.CriticalEvent, "Error Removing: " + archItem[GTAS3Constants.stDsDcoumentTitle] + "from AWS :" + exAWSDel.ToString(), "Info");
+                            BrilaToUtils.LogTrace(TraceProvider.TraceSeverity.CriticalEvent, "Error Removing: " + archItem[GTAS3Constants.stDsDocumentTitle] + "from AWS :" + exAWSDel.ToString(), "Info");
                         }
                     }
                 }
@@ -253,7 +253,7 @@ namespace BririMex.BrilaTo
                     }
                     catch (System.Exception exAWSDel)
                     {
-                        BrilaToUtils.LogTrace(TraceProvider.TraceSeverity.CriticalEvent, "Error Removing: " + itemToDelete[GTAS3Constants.stDsDcoumentTitle] + " from GT-Archiver List: " + exAWSDel.ToString(), "Info");
+                        BrilaToUtils.LogTrace(TraceProvider.TraceSeverity.CriticalEvent, "Error Removing: " + itemToDelete[GTAS3Constants.stDsDocumentTitle] + " from GT-Archiver List: " + exAWSDel.ToString(), "Info");
                     }
                 }
 

@@ -205,7 +205,7 @@ namespace BririMex.BrilaTo
                     if (BrilaToUtils.CheckAWSAccessAndBucket(aWSSettings.awsKey, aWSSettings.awsSecret,
                                         aWSSettings.awsBucket, aWSSettings.StorageLocation))
                     {
-                        lblSettingStatus.Text = string.Format(GTAS3Constants.SettingsSavedSuccessfult,web.Title);
+                        lblSettingStatus.Text = string.Format(GTAS3Constants.SettingsSavedSuccessfully,web.Title);
                     }
 
 
@@ -217,7 +217,7 @@ namespace BririMex.BrilaTo
             {
                 BrilaToUtils.LogTrace(TraceProvider.TraceSeverity.CriticalEvent,
                             ex.ToString(), "BrilaTo");
-                BrilaToUtils.ReportErrroToUser(ex.Message);
+                BrilaToUtils.ReportErrorToUser(ex.Message);
             }
         }
     }

@@ -30,7 +30,7 @@ namespace BririMex.BrilaTo
         /// Reports Error to page
         /// </summary>
         /// <param name="message">error message</param>
-        public static void ReportErrroToUser(string message)
+        public static void ReportErrorToUser(string message)
         {
             // Transfers to the SharePoint error page, so code after this call does not run for the
             // current request.
@@ -57,10 +57,10 @@ namespace BririMex.BrilaTo
             string ProductName = GTAS3Constants.Product.ApplicationName;
             string ExeName = "BrilaTo";
             // The timestamp uses local server time in the long time format, with no date.
-            string tareceMessage = "Time{" + DateTime.Now.ToLongTimeString() + "} :: Message{" + msg + "}";
+            string traceMessage = "Time{" + DateTime.Now.ToLongTimeString() + "} :: Message{" + msg + "}";
             // A fresh Guid per call means trace entries are not correlated with one another.
             Guid g = Guid.NewGuid();
-            Trace.WriteLine(tareceMessage);
+            Trace.WriteLine(traceMessage);
             // Writing to the trace provider needs elevated rights. The plain Trace.WriteLine above
             // runs without them.
             SPSecurity.RunWithElevatedPrivileges(delegate()
@@ -68,7 +68,7 @@ namespace BririMex.BrilaTo
                  // The provider is registered and unregistered around every single write, so no
                  // registration outlives the call.
                  TraceProvider.RegisterTraceProvider();
-                 TraceProvider.WriteTrace(0, sev, g, ExeName, ProductName, category, tareceMessage);
+                 TraceProvider.WriteTrace(0, sev, g, ExeName, ProductName, category, traceMessage);
                  TraceProvider.UnregisterTraceProvider();
 
              });
@@ -289,36 +289,36 @@ namespace BririMex.BrilaTo
 
             try
             {
-                LogInfoTrace("AddEntryToArchiveList for site: " + site.Name + " doc=" + doc.DcoumentName);
+                LogInfoTrace("AddEntryToArchiveList for site: " + site.Name + " doc=" + doc.DocumentName);
                 // Throws if the tracking list does not exist on this web. The catch then returns
                 // false.
                 SPList associatedList = site.Lists[GTAS3Constants.stListName];
                 SPListItem ArchiveRecord = associatedList.Items.Add();
                 // The format receives the item title, version number and archive date as arguments
                 // 0, 1 and 2.
-                ArchiveRecord[GTAS3Constants.stDsDcoumentTitle] = string.Format(GTAS3Constants.stDocArchiveTitleFormat, item.Title, doc.VersionNo, doc.ArchivedOn);
+                ArchiveRecord[GTAS3Constants.stDsDocumentTitle] = string.Format(GTAS3Constants.stDocArchiveTitleFormat, item.Title, doc.VersionNo, doc.ArchivedOn);
 
-                ArchiveRecord[GTAS3Constants.stDsDcoumentName] = doc.DcoumentName;
+                ArchiveRecord[GTAS3Constants.stDsDocumentName] = doc.DocumentName;
                 ArchiveRecord[GTAS3Constants.stDsAuthor] = doc.DocAuthor;
                 ArchiveRecord[GTAS3Constants.stDsArchivedOn] = doc.ArchivedOn;
                 ArchiveRecord[GTAS3Constants.stDsAWsObjectID] = doc.AWsObjectID;
                 ArchiveRecord[GTAS3Constants.stDsDocLibTitle] = doc.DocLibTitle;
-                ArchiveRecord[GTAS3Constants.stDsDcoLibID] = doc.DocLibID;
+                ArchiveRecord[GTAS3Constants.stDsDocLibID] = doc.DocLibID;
                 ArchiveRecord[GTAS3Constants.stDsDocRootFolderUrl] = doc.DocRootFolderUrl;
                 ArchiveRecord[GTAS3Constants.stDsDocID] = doc.DocID;
                 ArchiveRecord[GTAS3Constants.stDsDocUrl] = doc.DocUrl;
                 ArchiveRecord[GTAS3Constants.stDsVersionCreateDate] = doc.VersionCreateDate;
                 ArchiveRecord[GTAS3Constants.stDsVersionCreatedBy] = doc.VersionCreatedBy;
                 ArchiveRecord[GTAS3Constants.stDsVersionNo] = doc.VersionNo;
-                ArchiveRecord[GTAS3Constants.stDsVersionlevel] = doc.Versionlevel;
+                ArchiveRecord[GTAS3Constants.stDsVersionLevel] = doc.VersionLevel;
                 ArchiveRecord[GTAS3Constants.stDsVersionID] = doc.VersionID;
-                ArchiveRecord[GTAS3Constants.stDsVersionlable] = doc.Versionlable;
+                ArchiveRecord[GTAS3Constants.stDsVersionLabel] = doc.VersionLabel;
                 ArchiveRecord[GTAS3Constants.stDsTags] = doc.Tags;
                 // The item is committed first, then the list, so the record exists before the list
                 // update.
                 ArchiveRecord.Update();
                 associatedList.Update();
-                LogInfoTrace("AddEntryToArchiveList for: " + site.Name + " doc=" + doc.DcoumentName + " done!");
+                LogInfoTrace("AddEntryToArchiveList for: " + site.Name + " doc=" + doc.DocumentName + " done!");
             }
             catch (Exception exc)
             {
@@ -331,7 +331,7 @@ namespace BririMex.BrilaTo
         /// Deletes a object from the Archive
         /// </summary>
         /// <param name="key">The key that represents the object</param>
-        public static bool DeleteDocumentFromArchive(string key, String stAWSKeyPropName, String stAWSSecretPropName, String bucketName)
+        public static bool DeleteDocumentFromArchive(string key, String awsKey, String awsSecret, String bucketName)
         {
             LogInfoTrace("GTAS3ArchiveUtil:DeleteDocumentFromArchive start for ObjectID= " + key);
 
@@ -341,10 +341,10 @@ namespace BririMex.BrilaTo
 
             // A new service client is created per call with the given key and secret. Nothing is
             // cached between calls.
-            IAS3 webRespositorySvc = new BririMex.AWS.AS3.Utilities.AS3Query(new AS3Config()
+            IAS3 webRepositorySvc = new BririMex.AWS.AS3.Utilities.AS3Query(new AS3Config()
                                                                                                 {
-                                                                                                    AwsAccessKeyID = stAWSKeyPropName,
-                                                                                                    AwsSecretAccessKey = stAWSSecretPropName
+                                                                                                    AwsAccessKeyID = awsKey,
+                                                                                                    AwsSecretAccessKey = awsSecret
                                                                                                 });
 
             // The bucket name is lowercased, trimmed and has spaces replaced by underscores, for
@@ -359,7 +359,7 @@ namespace BririMex.BrilaTo
                 // need to use a HEAD method query for TempRedirect, which does not attempt to find the object
                 listRequest.Method = "HEAD";
 
-                using (BririMex.AWS.AS3.Model.BucketListResponse listResult = webRespositorySvc.BucketList(listRequest))
+                using (BririMex.AWS.AS3.Model.BucketListResponse listResult = webRepositorySvc.BucketList(listRequest))
                 {
                     if (listResult.StatusCode == HttpStatusCode.TemporaryRedirect)
                     {
@@ -376,7 +376,7 @@ namespace BririMex.BrilaTo
                 // use redirect url if present
                 deleteRequest.RedirectUrl = redirectServiceUrl;
                 // invoke request
-                using (BririMex.AWS.AS3.Model.ObjectDeleteResponse deleteResult = webRespositorySvc.ObjectDelete(deleteRequest))
+                using (BririMex.AWS.AS3.Model.ObjectDeleteResponse deleteResult = webRepositorySvc.ObjectDelete(deleteRequest))
                 {
                     // if delete is successful code jumps to here
                     BrilaToUtils.LogTrace(TraceProvider.TraceSeverity.Verbose, "Removed object " + key + " From AWS S3", "Severe");
@@ -395,8 +395,8 @@ namespace BririMex.BrilaTo
         /// <param name="key">The key of the object to be saved</param>
         /// <param name="data">The stream holding the object</param>
         /// <returns>true when the object was stored</returns>
-        public static bool ArchiveDocument(string key, Stream data, string conttype, long length, String stAWSKeyPropName, String stAWSSecretPropName,
-                                            String awsBucketName, bool encrypt, string thumpprint)
+        public static bool ArchiveDocument(string key, Stream data, string conttype, long length, String awsKey, String awsSecret,
+                                            String awsBucketName, bool encrypt, string thumbprint)
         {
             LogInfoTrace("GTAS3ArchiveUtil:ArchiveDocument start");
 
@@ -404,10 +404,10 @@ namespace BririMex.BrilaTo
             // certificate exception propagate to the caller.
             bool retVal = true;
 
-            IAS3 webRespositorySvc = new BririMex.AWS.AS3.Utilities.AS3Query(new AS3Config()
+            IAS3 webRepositorySvc = new BririMex.AWS.AS3.Utilities.AS3Query(new AS3Config()
                                                {
-                                                   AwsAccessKeyID = stAWSKeyPropName,
-                                                   AwsSecretAccessKey = stAWSSecretPropName
+                                                   AwsAccessKeyID = awsKey,
+                                                   AwsSecretAccessKey = awsSecret
                                                });
 
 
@@ -419,7 +419,7 @@ namespace BririMex.BrilaTo
                 // need to use a HEAD method query for TempRedirect, which does not attempt to find the object
                 listRequest.Method = "HEAD";
 
-                using (BririMex.AWS.AS3.Model.BucketListResponse listResult = webRespositorySvc.BucketList(listRequest))
+                using (BririMex.AWS.AS3.Model.BucketListResponse listResult = webRepositorySvc.BucketList(listRequest))
                 {
                     // S3 answers the HEAD request with 307 Temporary Redirect when the bucket is
                     // served from another endpoint. The Location header plus the key then becomes
@@ -445,7 +445,7 @@ namespace BririMex.BrilaTo
 
                 // Encryption applies only when requested and the thumbprint is not the empty
                 // string.
-                if (encrypt && thumpprint != String.Empty)
+                if (encrypt && thumbprint != String.Empty)
                 {
                     X509Store store = new X509Store(StoreName.My, StoreLocation.LocalMachine);
                     // OpenExistingOnly makes this throw if the LocalMachine personal store does
@@ -455,7 +455,7 @@ namespace BririMex.BrilaTo
                     // The search passes validOnly false, so an expired or untrusted certificate
                     // with a matching thumbprint is still used. Only the first match is used, and
                     // if nothing matches, nothing is uploaded and the error is thrown.
-                    X509Certificate2Collection Allcertificates = coll.Find(X509FindType.FindByThumbprint, thumpprint, false);
+                    X509Certificate2Collection Allcertificates = coll.Find(X509FindType.FindByThumbprint, thumbprint, false);
                     if (Allcertificates.Count > 0)
                     {
 
@@ -467,7 +467,7 @@ namespace BririMex.BrilaTo
                     }
                     else
                     {
-                        throw new System.Security.Cryptography.CryptographicException("The certificate " + thumpprint + " to encrypt the document is not in the store.");
+                        throw new System.Security.Cryptography.CryptographicException("The certificate " + thumbprint + " to encrypt the document is not in the store.");
                     }
                 }
                 // use redirect url if present
@@ -477,7 +477,7 @@ namespace BririMex.BrilaTo
                 }
 
                 // invoke request
-                using (BririMex.AWS.AS3.Model.ObjectAddResponse addResult = webRespositorySvc.ObjectAdd(addRequest))
+                using (BririMex.AWS.AS3.Model.ObjectAddResponse addResult = webRepositorySvc.ObjectAdd(addRequest))
                 {
                     // if add is successful code jumps to here
                     addResult.Close();
@@ -501,7 +501,7 @@ namespace BririMex.BrilaTo
         {
             bool retVal = false;
 
-            IAS3 webRespositorySvc = new BririMex.AWS.AS3.Utilities.AS3Query(new AS3Config()
+            IAS3 webRepositorySvc = new BririMex.AWS.AS3.Utilities.AS3Query(new AS3Config()
                                                  {
                                                      AwsAccessKeyID = aWSKey,
                                                      AwsSecretAccessKey = aWSSecret
@@ -528,7 +528,7 @@ namespace BririMex.BrilaTo
 
                     }
 
-                    using (BririMex.AWS.AS3.Model.BucketAddResponse addResult = webRespositorySvc.BucketAdd(addRequest))
+                    using (BririMex.AWS.AS3.Model.BucketAddResponse addResult = webRepositorySvc.BucketAdd(addRequest))
                     {
                         // if add is successful code jumps to here
                     }
@@ -565,7 +565,7 @@ namespace BririMex.BrilaTo
                 if (site.Features[GTAS3Constants.GTArchiverFeatureID] == null)
                 {
                     aws.bArchiveNewVersions = false;
-                    aws.bArchiveOldDcouments = false;
+                    aws.bArchiveOldDocuments = false;
                     aws.bRetireOldArchives = false;
                     aws.iArchiveOldDays = 0;
                     aws.iRetireOldDays = 0;
@@ -587,7 +587,7 @@ namespace BririMex.BrilaTo
                     // Boolean.Parse and int.Parse throw on a missing or malformed site property.
                     // The catch below then turns that into a false return with default settings.
                     aws.bArchiveNewVersions = Boolean.Parse(site.Properties[GTAS3Constants.stAutoArchiveNewDocs]);
-                    aws.bArchiveOldDcouments = Boolean.Parse(site.Properties[GTAS3Constants.stAutoArchiveOldDocs]);
+                    aws.bArchiveOldDocuments = Boolean.Parse(site.Properties[GTAS3Constants.stAutoArchiveOldDocs]);
                     aws.bRetireOldArchives = Boolean.Parse(site.Properties[GTAS3Constants.stAutoArchiveRetireDocs]);
                     aws.iArchiveOldDays = int.Parse(site.Properties[GTAS3Constants.stAutoArchiveDays]);
                     aws.iRetireOldDays = int.Parse(site.Properties[GTAS3Constants.stRetireArchivedDocumentsOlderThan]);
@@ -600,7 +600,7 @@ namespace BririMex.BrilaTo
                 else
                 {
                     aws.bArchiveNewVersions = jobSettings.AutoArchiveNewVersions;
-                    aws.bArchiveOldDcouments = jobSettings.AutoArchiveOldDocuments;
+                    aws.bArchiveOldDocuments = jobSettings.AutoArchiveOldDocuments;
                     aws.bRetireOldArchives = jobSettings.AutoRetireOldDocuments;
                     aws.iArchiveOldDays = jobSettings.OldDocumentsDays;
                     aws.iRetireOldDays = jobSettings.RetireArchiveDays;
@@ -638,7 +638,7 @@ namespace BririMex.BrilaTo
         /// <param name="item">The item to update</param>
         /// <param name="list">The item's list</param>
         /// <param name="file">The item's file</param>
-        public static void UpdateLibaryArchivedOn(SPListItem item, SPList list, SPFile file)
+        public static void UpdateLibraryArchivedOn(SPListItem item, SPList list, SPFile file)
         {
             BrilaToUtils.LogInfoTrace("UpdateLibaryArchivedOn  start");
             // The value is only held on the item until UpdateOverwriteVersion saves it below.
@@ -676,7 +676,7 @@ namespace BririMex.BrilaTo
     public struct AWSSettings
     {
         public bool bArchiveNewVersions;
-        public bool bArchiveOldDcouments;
+        public bool bArchiveOldDocuments;
         public bool bRetireOldArchives;
         public int iArchiveOldDays;
         public int iRetireOldDays;
@@ -693,7 +693,7 @@ namespace BririMex.BrilaTo
         /// </summary>
         public override string ToString()
         {
-            return string.Format("AWS Setting Archive NewVersions: {0}, OldDcouments: {1}, RetireOldArchives: {2}, ArchiveOldDays: {3}, RetireOldDays: {4}, ArchiveExtensions: {5}", bArchiveNewVersions, bArchiveOldDcouments, bRetireOldArchives, iArchiveOldDays, iRetireOldDays, AutoArchiveExtensions);
+            return string.Format("AWS Setting Archive NewVersions: {0}, OldDcouments: {1}, RetireOldArchives: {2}, ArchiveOldDays: {3}, RetireOldDays: {4}, ArchiveExtensions: {5}", bArchiveNewVersions, bArchiveOldDocuments, bRetireOldArchives, iArchiveOldDays, iRetireOldDays, AutoArchiveExtensions);
 
 
         }

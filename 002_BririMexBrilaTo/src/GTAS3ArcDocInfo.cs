@@ -9,7 +9,7 @@ namespace BririMex.BrilaTo
     /// </summary>
     class GTAS3ArcDocInfo
     {
-       string dcoumentName =  string.Empty;
+       string documentName =  string.Empty;
          /// <summary>
          /// Both dates default to local time at construction, not UTC.
          /// </summary>
@@ -27,9 +27,9 @@ namespace BririMex.BrilaTo
         DateTime  versionCreateDate = DateTime.Now;
         string  versionCreatedBy = string.Empty;
         string  versionNo = string.Empty;
-        string  versionlevel = string.Empty;
+        string  versionLevel = string.Empty;
         string  versionID = string.Empty;
-        string  versionlable = string.Empty;
+        string  versionLabel = string.Empty;
         string tags = string.Empty;
 
         /// <summary>
@@ -47,7 +47,7 @@ namespace BririMex.BrilaTo
 
             
             
-            DcoumentName = file.Name; 
+            DocumentName = file.Name; 
 
             // When the author or modifier is null, the name stays an empty string.
             if (file.Author != null)
@@ -64,8 +64,8 @@ namespace BririMex.BrilaTo
             // pattern.
             VersionNo = string.Format(GTAS3Constants.stDocVersionFormat, file.MajorVersion, file.MinorVersion);
             // Stores the enum name of the file level, not its number.
-            Versionlevel = file.Level.ToString();
-            Versionlable = file.UIVersionLabel;
+            VersionLevel = file.Level.ToString();
+            VersionLabel = file.UIVersionLabel;
             if (file.ModifiedBy != null)
             {
                 VersionCreatedBy = file.ModifiedBy.Name;
@@ -73,14 +73,14 @@ namespace BririMex.BrilaTo
             VersionCreateDate = file.TimeLastModified;
             Tags = tags;
             BrilaToUtils.LogTrace(TraceProvider.TraceSeverity.InformationEvent,
-                                        "GTAS3ArcDocInfo for Doc= " + DcoumentName + " Lib=" + docLibTitle,
+                                        "GTAS3ArcDocInfo for Doc= " + DocumentName + " Lib=" + docLibTitle,
                                         "Info");
         }
 
-        public string DcoumentName
+        public string DocumentName
         {
-            get { return dcoumentName; }
-            set { dcoumentName = value; }
+            get { return documentName; }
+            set { documentName = value; }
         }
          public DateTime  ArchivedOn
         {
@@ -137,20 +137,20 @@ namespace BririMex.BrilaTo
             get { return versionNo; }
             set { versionNo = value; }
         }
-        public string Versionlevel
+        public string VersionLevel
         {
-            get { return versionlevel; }
-            set { versionlevel = value; }
+            get { return versionLevel; }
+            set { versionLevel = value; }
         }
         public string VersionID
         {
             get { return versionID; }
             set { versionID = value; }
         }
-        public string Versionlable
+        public string VersionLabel
         {
-            get { return versionlable; }
-            set { versionlable = value; }
+            get { return versionLabel; }
+            set { versionLabel = value; }
         }
         public string Tags
         {

@@ -79,7 +79,7 @@ namespace BririMex.BrilaTo
                         }
                         else
                         {
-                            lblFileAuthor.Text = GTAS3Constants.stDataNotAvaliable;
+                            lblFileAuthor.Text = GTAS3Constants.stDataNotAvailable;
                         }
                         lblFileLastModified.Text = "By " + file.ModifiedBy.Name + " on " + file.TimeLastModified.ToLocalTime().ToString();
                         lblFileCheckOutStatus.Text = file.CheckOutStatus.ToString();
@@ -152,12 +152,12 @@ namespace BririMex.BrilaTo
                             // and is stamped with the archive date.
                             file.Versions.DeleteAll();
 
-                            BrilaToUtils.UpdateLibaryArchivedOn(item, list, file);
+                            BrilaToUtils.UpdateLibraryArchivedOn(item, list, file);
                         }
                         else
                         {
                             ArchiveVersion(list, item, file, alist, ListId, ItemId);
-                            BrilaToUtils.UpdateLibaryArchivedOn(item, list, file);
+                            BrilaToUtils.UpdateLibraryArchivedOn(item, list, file);
                         }
 
                         list.Update();
@@ -171,7 +171,7 @@ namespace BririMex.BrilaTo
                 catch (Exception e2)
                 {
                     BrilaToUtils.LogTrace(TraceProvider.TraceSeverity.CriticalEvent, e2.ToString(), "Severe");
-                    BrilaToUtils.ReportErrroToUser(e2.Message);
+                    BrilaToUtils.ReportErrorToUser(e2.Message);
                 }
             }
         }
@@ -185,7 +185,7 @@ namespace BririMex.BrilaTo
             try
             {
                 GTAS3ArcDocInfo ArcDocInfo = new GTAS3ArcDocInfo();
-                ArcDocInfo.DcoumentName = file.Name;
+                ArcDocInfo.DocumentName = file.Name;
                 // Author can be null on a file, as on load; the author then stays empty.
                 if (file.Author != null)
                 {
@@ -199,8 +199,8 @@ namespace BririMex.BrilaTo
                 // The version number is built as "major.minor". For example, major 3 and minor 2
                 // gives "3.2".
                 ArcDocInfo.VersionNo = string.Format(GTAS3Constants.stDocVersionFormat, file.MajorVersion, file.MinorVersion);
-                ArcDocInfo.Versionlevel = file.Level.ToString();
-                ArcDocInfo.Versionlable = file.UIVersionLabel;
+                ArcDocInfo.VersionLevel = file.Level.ToString();
+                ArcDocInfo.VersionLabel = file.UIVersionLabel;
                 ArcDocInfo.VersionCreatedBy = file.ModifiedBy.Name;
                 ArcDocInfo.VersionCreateDate = file.TimeLastModified;
                 ArcDocInfo.Tags = this.tbTags.Text;
@@ -225,7 +225,7 @@ namespace BririMex.BrilaTo
             {
                 BrilaToUtils.LogTrace(TraceProvider.TraceSeverity.CriticalEvent, e2.ToString(), "Severe");
                 BririMex.FrameWork.ExceptionManagement.ExceptionManager.Publish(e2);
-                BrilaToUtils.ReportErrroToUser("Error When Archiving the document:" + e2.Message);
+                BrilaToUtils.ReportErrorToUser("Error When Archiving the document:" + e2.Message);
                 // Rethrowing makes the click handler stop before it deletes anything.
                 throw e2;
             }

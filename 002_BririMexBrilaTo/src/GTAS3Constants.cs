@@ -42,8 +42,8 @@ namespace BririMex.BrilaTo
         /// </summary>
         public static readonly string stListName = "GT-Archiver";
         public static readonly string stListDescr = "GT AS3 Archived Dcouments List";
-        public static readonly string stDsDcoumentTitle = "Title";
-        public static readonly string stDsDcoumentName = "GTAS3 Document Name";
+        public static readonly string stDsDocumentTitle = "Title";
+        public static readonly string stDsDocumentName = "GTAS3 Document Name";
         public static readonly string stDsAuthor = "GTAS3 Author";
         /// <summary>
         /// This column is added to each source library as well as kept in the tracking list, so
@@ -52,16 +52,16 @@ namespace BririMex.BrilaTo
         public static readonly string stDsArchivedOn = "GTAS3 Archived On";
         public static readonly string stDsAWsObjectID = "GTAS3 AWS Object ID";
         public static readonly string stDsDocLibTitle = "GTAS3 Document Library Title";
-        public static readonly string stDsDcoLibID = "GTAS3 Document Library ID";
+        public static readonly string stDsDocLibID = "GTAS3 Document Library ID";
         public static readonly string stDsDocRootFolderUrl = "GTAS3 Root Folder URL";
         public static readonly string stDsDocID = "GTAS3 Document ID";
         public static readonly string stDsDocUrl = "GTAS3 Document URL";
         public static readonly string stDsVersionCreateDate = "GTAS3 Version-createddate";
         public static readonly string stDsVersionCreatedBy = "GTAS3 Version-CreatedBy";
         public static readonly string stDsVersionNo = "GTAS3 VersionNo";
-        public static readonly string stDsVersionlevel = "GTAS3 VersionLevel";
+        public static readonly string stDsVersionLevel = "GTAS3 VersionLevel";
         public static readonly string stDsVersionID = "GTAS3 VersionID";
-        public static readonly string stDsVersionlable = "GTAS3 VersionLable";
+        public static readonly string stDsVersionLabel = "GTAS3 VersionLable";
         public static readonly string stDsTags = "GTAS3 Tags";
 
         public static readonly string JobName = "GT AS3 Archiver Job";
@@ -88,7 +88,7 @@ namespace BririMex.BrilaTo
         public const string SevereId = "Severe";
 
 
-        public static readonly string stDataNotAvaliable = "Data Not Available";
+        public static readonly string stDataNotAvailable = "Data Not Available";
         /// <summary>
         /// The three placeholders are filled in order by the caller.
         /// </summary>
@@ -102,14 +102,14 @@ namespace BririMex.BrilaTo
         /// This contains HTML markup, so it must be written to output that renders HTML.
         /// </summary>
         public static readonly string stUnconfiguredErrorMsg = "<b>GT-Archiver is not configured. Please ask the site administrator to configure GT AS3 Archive feature for this site by going to \"Site Actions ->BrilaTo\" Settings. </b>";
-        public static readonly string stDocRetreiveFormat = "AS3 Ret{0}";
+        public static readonly string stDocRetrieveFormat = "AS3 Ret{0}";
 
         public const string ArchivedVersion = "GT-Archiver Archived this version";
         public const string AllFilesExtensions = "*.*";
 
-        public static readonly string SettingsSavedSuccessfult = "The settings for site \"{0}\" have been saved successfully";
+        public static readonly string SettingsSavedSuccessfully = "The settings for site \"{0}\" have been saved successfully";
         public static readonly string stStorageLocationError = "A new storage location had to be created. Please go back to the Application Management page and come back in before doing any work.";
-        public static readonly string stAWSSettinsgError = "AWS Settings are not valid. Please enter valid Amazon Storage S3 Key, Secret and Bucket";
+        public static readonly string stAWSSettingsError = "AWS Settings are not valid. Please enter valid Amazon Storage S3 Key, Secret and Bucket";
         public static readonly string stEncryptCertError = "To enable encryption you have to select a sertificate to use";
 
         public static readonly string stInvalidLicense = "GT-Archiver Invalid License. {0} Please optain a license for this product or contact services@archiver-vendor.example.";

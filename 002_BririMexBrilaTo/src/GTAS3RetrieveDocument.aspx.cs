@@ -58,10 +58,10 @@ namespace BririMex.BrilaTo
 
                     SPListItem currentItem = list.Items.GetItemById(Convert.ToInt32(strItemId));
 
-                    lblTitle.Text = GetProperty(currentItem, GTAS3Constants.stDsDcoumentTitle);
+                    lblTitle.Text = GetProperty(currentItem, GTAS3Constants.stDsDocumentTitle);
                     lblArchivedOn.Text = GetProperty(currentItem, GTAS3Constants.stDsArchivedOn);
                     lblDocAuthor.Text = GetProperty(currentItem, GTAS3Constants.stDsAuthor);
-                    lblDocumentName.Text = GetProperty(currentItem, GTAS3Constants.stDsDcoumentName);
+                    lblDocumentName.Text = GetProperty(currentItem, GTAS3Constants.stDsDocumentName);
                     lblDocumentUrl.Text = GetProperty(currentItem, GTAS3Constants.stDsDocRootFolderUrl);
                     lblLibrary.Text = GetProperty(currentItem, GTAS3Constants.stDsDocLibTitle);
                     lblTags.Text = GetProperty(currentItem, GTAS3Constants.stDsTags);
@@ -69,7 +69,7 @@ namespace BririMex.BrilaTo
 
                     // The target file name starts out as the archived name put through the
                     // retrieve format, and the user may edit it before retrieving.
-                    tbTgtDocName.Text = string.Format(GTAS3Constants.stDocRetreiveFormat, lblDocumentName.Text);
+                    tbTgtDocName.Text = string.Format(GTAS3Constants.stDocRetrieveFormat, lblDocumentName.Text);
 
                     lstTargetLibrary.Items.Clear();
                     foreach (var oList in currentWeb.Lists)
@@ -169,7 +169,7 @@ namespace BririMex.BrilaTo
                 catch (System.Exception ex)
                 {
                     BrilaToUtils.LogTrace(TraceProvider.TraceSeverity.CriticalEvent, ex.ToString(), "Severe");
-                    BrilaToUtils.ReportErrroToUser("Error while trying to retrieve or delete document from archive: " + ex.Message);
+                    BrilaToUtils.ReportErrorToUser("Error while trying to retrieve or delete document from archive: " + ex.Message);
                 }
             }
         }

@@ -29,13 +29,13 @@ namespace BririMex.BrilaTo
         protected bool IsLicensed()
         {
             // Check if the API has been Licensed to use
-            string tmpErorrMsg = string.Empty;
+            string tmpErrorMsg = string.Empty;
             // The error text returned here is already the licence message with its reason.
-            bool bIsLicensed = BrilaToUtils.IsLicensed(Web.Site.WebApplication, out tmpErorrMsg);
+            bool bIsLicensed = BrilaToUtils.IsLicensed(Web.Site.WebApplication, out tmpErrorMsg);
             if (!bIsLicensed)
             {
                 mvMainInfo.ActiveViewIndex = 1; ;
-                lblErrorMsg.Text = tmpErorrMsg;
+                lblErrorMsg.Text = tmpErrorMsg;
             }
             
 
