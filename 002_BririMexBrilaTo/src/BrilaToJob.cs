@@ -95,7 +95,6 @@ namespace BririMex.BrilaTo
                     if (oList is SPDocumentLibrary)
                     {
                         BrilaToUtils.LogInfoTrace("Perform Archiving for List:" + oList.Title);
-                        SPDocumentLibrary documentLibrary = (SPDocumentLibrary)oList;
                         // Every document library gets the ArchivedOn column so that later runs can
                         // compare it against each file's last modified time.
                         if (!oList.Fields.ContainsField(GTAS3Constants.stDsArchivedOn))
@@ -125,7 +124,7 @@ namespace BririMex.BrilaTo
                             // The extension includes the dot, for example ".docx". It is checked
                             // against the extensions string with a substring match, and a "*.*"
                             // entry matches every file.
-                            if (aws.AutoArchiveExtensions.Contains(strFileExtension) || aws.AutoArchiveExtensions.Contains("*.*"))
+                            if (aws.AutoArchiveExtensions.Contains(strFileExtension) || aws.AutoArchiveExtensions.Contains(GTAS3Constants.AllFilesExtensions))
                             {
                                 if (docListItem[GTAS3Constants.stDsArchivedOn] != null)
                                 {

@@ -656,7 +656,7 @@ namespace BririMex.BrilaTo
                 // Saves the ArchivedOn value set above into the current version instead of
                 // creating a new one. The file is checked in afterwards as a minor version.
                 item.UpdateOverwriteVersion();
-                file.CheckIn("GT-Archiver Archived this version", SPCheckinType.MinorCheckIn);
+                file.CheckIn(GTAS3Constants.ArchivedVersion, SPCheckinType.MinorCheckIn);
             }
             else
             {

@@ -46,7 +46,6 @@ namespace BririMex.BrilaTo
                 if (CanProceed())
                 {
                     mvMainInfo.ActiveViewIndex = 0;
-                    SPSite thissite= SPContext.Current.Site;
                     SPWeb web= SPContext.Current.Web;
                     string ListId = Request.QueryString["ListId"];
                     SPList list = web.Lists[new Guid(ListId)];
@@ -95,9 +94,9 @@ namespace BririMex.BrilaTo
         }
         protected string GetDocSize(long bytelen)
         {
-            // The division is integer division before the cast, so the size is whole kilobytes
-            // rounded down. For example, 1536 bytes shows "1 KB" and 1023 bytes shows "0 KB".
-            double dlen = (double)(bytelen / 1024);
+            // The division is integer division before the conversion to double, so the size is
+            // whole kilobytes rounded down. For example, 1536 bytes shows "1 KB" and 1023 bytes shows "0 KB".
+            double dlen = bytelen / 1024;
             return dlen.ToString("G") + " KB";
         }
         /// <summary>
@@ -111,7 +110,6 @@ namespace BririMex.BrilaTo
             {
                 try
                 {
-                    SPSite thissite= SPContext.Current.Site;
                     SPWeb web= SPContext.Current.Web;
                     string ListId = Request.QueryString["ListId"];
                     SPList list = web.Lists[new Guid(ListId)];

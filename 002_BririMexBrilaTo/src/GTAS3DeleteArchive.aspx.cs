@@ -40,7 +40,6 @@ namespace BririMex.BrilaTo
                 mvMainInfo.ActiveViewIndex = 0;
 
                 {
-                    SPSite site = SPContext.Current.Site;
                     SPWeb currentWeb = base.Web;
                     string strListId = Request.QueryString["ListId"];
                     SPList list = currentWeb.Lists[new Guid(strListId)];
@@ -73,7 +72,6 @@ namespace BririMex.BrilaTo
             {
                 try
                 {
-                    SPSite site = SPContext.Current.Site;
                     SPWeb currentWeb = base.Web;
                     string strListId = Request.QueryString["ListId"];
                     SPList list = currentWeb.Lists[new Guid(strListId)];

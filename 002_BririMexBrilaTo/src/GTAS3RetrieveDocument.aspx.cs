@@ -49,7 +49,6 @@ namespace BririMex.BrilaTo
                 // library and target name must survive, so they are not overwritten here.
                 if (!IsPostBack)
                 {
-                    SPSite site = SPContext.Current.Site;
                     SPWeb currentWeb = base.Web;
                     string strListId = Request.QueryString["ListId"];
                     SPList list = currentWeb.Lists[new Guid(strListId)];
@@ -72,11 +71,11 @@ namespace BririMex.BrilaTo
                     tbTgtDocName.Text = string.Format(GTAS3Constants.stDocRetrieveFormat, lblDocumentName.Text);
 
                     lstTargetLibrary.Items.Clear();
-                    foreach (var oList in currentWeb.Lists)
+                    foreach (SPList oList in currentWeb.Lists)
                     {
                         // Only visible document libraries where the current user can add items are
                         // offered, so the upload further down should not fail for lack of rights.
-                        if (oList is SPDocumentLibrary && !((SPList)oList).Hidden && ((SPList)oList).DoesUserHavePermissions(SPBasePermissions.AddListItems))
+                        if (oList is SPDocumentLibrary && !oList.Hidden && oList.DoesUserHavePermissions(SPBasePermissions.AddListItems))
                         {
                             SPDocumentLibrary docLib = (SPDocumentLibrary)oList;
                             lstTargetLibrary.Items.Add(new ListItem(docLib.Title, docLib.ID.ToString()));

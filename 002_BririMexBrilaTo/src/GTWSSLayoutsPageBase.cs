@@ -34,7 +34,7 @@ namespace BririMex.BrilaTo
             bool bIsLicensed = BrilaToUtils.IsLicensed(Web.Site.WebApplication, out tmpErrorMsg);
             if (!bIsLicensed)
             {
-                mvMainInfo.ActiveViewIndex = 1; ;
+                mvMainInfo.ActiveViewIndex = 1;
                 lblErrorMsg.Text = tmpErrorMsg;
             }
             
@@ -51,7 +51,7 @@ namespace BririMex.BrilaTo
 
             if (!bIsConfigured)
             {
-                mvMainInfo.ActiveViewIndex = 1; ;
+                mvMainInfo.ActiveViewIndex = 1;
                 lblErrorMsg.Text = GTAS3Constants.stUnconfiguredErrorMsg;
                 
             }
